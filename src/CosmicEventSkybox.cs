@@ -116,8 +116,7 @@ public class CosmicEventSkybox : MonoBehaviour
                 return;
             }
 
-            // The time passed in from UpdateEvents is Time.time scaled, not a frame delta. Age and
-            // expansion therefore grow by more each frame as play time goes on.
+            // The time passed in from UpdateEvents is the frame's delta scaled by eventSpeed.
             age += time;
             expansionRadius += time * 0.5f;
             // Brightness never goes below zero.
@@ -374,11 +373,15 @@ public class CosmicEventSkybox : MonoBehaviour
     }
 
     /// <summary>
-    /// The lists are never cleared here. Each Regenerate adds a full new set on top of the existing
-    /// events.
+    /// The lists are cleared first, so each Regenerate replaces the events with a fresh set.
     /// </summary>
     void InitializeEvents()
     {
+        supernovae.Clear();
+        blackHoles.Clear();
+        gammaBursts.Clear();
+        beams.Clear();
+
         // Initialize supernovae
         for (int i = 0; i < maxSupernovae; i++)
         {
@@ -406,7 +409,7 @@ public class CosmicEventSkybox : MonoBehaviour
 
     void UpdateEvents()
     {
-        float time = Time.time * eventSpeed;
+        float time = Time.deltaTime * eventSpeed;
 
         // Update supernovae
         foreach (var sn in supernovae)
@@ -449,9 +452,8 @@ public class CosmicEventSkybox : MonoBehaviour
         for (int y = 0; y < height; y++)
         {
             float v = (float)y / height;
-            // phi runs over a full 2π. Rows from the lower and upper halves can therefore map to
-            // the same points on the sphere.
-            float phi = v * Mathf.PI * 2f - Mathf.PI; // -PI to PI
+            // Latitude runs from -PI/2 at the bottom row to PI/2 at the top.
+            float phi = v * Mathf.PI - Mathf.PI / 2f; // -PI/2 to PI/2
 
             float cosPhi = Mathf.Cos(phi);
             float sinPhi = Mathf.Sin(phi);

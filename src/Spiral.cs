@@ -209,11 +209,17 @@ public class Spiral : MonoBehaviour
 
     void SetGradient(Color core, Color mid, Color edge)
     {
-        // Edits the existing gradient in place.
+        // A new gradient, so the settings kept for ResetToDefaults keep their colours.
+        armColorGradient = new Gradient();
         armColorGradient.SetKeys(
             new GradientColorKey[] { new GradientColorKey(core, 0f), new GradientColorKey(mid, 0.4f), new GradientColorKey(edge, 1f) },
             new GradientAlphaKey[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(0.15f, 1f) }
         );
+    }
+
+    void OnValidate()
+    {
+        if (applyPreset != GalaxyPreset.None) { LoadPreset(applyPreset); applyPreset = GalaxyPreset.None; }
     }
 
     public GalaxySettings GetSettings()
