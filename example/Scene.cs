@@ -83,25 +83,19 @@ public sealed class Scene
         if (line == "") return;
         string[] words = line.Split(' ', 2);
         string rest = words.Length > 1 ? words[1] : "";
+        string[] pair = rest.StartsWith('"') ? rest.Substring(1).Split("\" ", 2) : rest.Split(' ', 2);
+        string name = pair[0], value = pair.Length > 1 ? pair[1] : "";
         try
         {
             switch (words[0])
             {
-                case "set": Set(rest.Split(' ', 2)[0], rest.Contains(' ') ? rest.Split(' ', 2)[1] : ""); break;
+                case "set": Set(name, value); break;
                 case "call": Call(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
                 case "run": Run(float.Parse(rest, Inv)); break;
                 case "click": Engine.Click(rest); Run(FrameTime); break;
-                case "type":
-                    string[] t = rest.StartsWith('"') ? rest.Substring(1).Split("\" ", 2) : rest.Split(' ', 2);
-                    Engine.Type(t[0], t.Length > 1 ? t[1] : "");
-                    Run(FrameTime);
-                    break;
+                case "type": Engine.Type(name, value); Run(FrameTime); break;
                 case "key": Engine.Press(Enum.Parse<KeyCode>(rest)); Run(FrameTime); break;
-                case "mouse":
-                    string[] d = rest.Split(' ');
-                    Engine.Move(float.Parse(d[0], Inv), float.Parse(d[1], Inv));
-                    Run(FrameTime);
-                    break;
+                case "mouse": Engine.Move(float.Parse(name, Inv), float.Parse(value, Inv)); Run(FrameTime); break;
                 case "show": Show(); break;
                 default: output.WriteLine($"unknown command {words[0]}"); break;
             }
@@ -214,7 +208,7 @@ public sealed class Scene
                         if (r.block.values.Count > 0) output.WriteLine($"  property block {Values("", r.block.values)}");
                         break;
                     case ParticleSystem p:
-                        output.WriteLine($"  particles {p.particleCount}, rate {Format(p.emission.rateOverTime.constant)}, start colour {p.main.startColor.color}");
+                        output.WriteLine($"  particles {p.particleCount}{(p.playing ? " playing" : "")}, rate {Format(p.emission.rateOverTime.constant)}, start colour {p.main.startColor.color}");
                         break;
                     case MeshFilter f when f.mesh != null:
                         output.WriteLine($"  mesh {f.mesh.vertices.Length} vertices, {f.mesh.triangles.Length} indices, {f.mesh.normals.Length} normals");

@@ -1,6 +1,7 @@
 // Stand-in for Unity's engine API: maths, colours, random numbers, gradients and curves.
 using System;
 using System.Globalization;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -426,43 +427,24 @@ namespace UnityEngine
 
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
         {
-            colors = (GradientColorKey[])colorKeys.Clone();
-            alphas = (GradientAlphaKey[])alphaKeys.Clone();
+            colors = colorKeys.OrderBy(k => k.time).ToArray();
+            alphas = alphaKeys.OrderBy(k => k.time).ToArray();
         }
 
         public Color Evaluate(float t)
         {
-            Color c = Color.white;
-            if (colors.Length > 0)
-            {
-                var ck = (GradientColorKey[])colors.Clone();
-                Array.Sort(ck, (p, q) => p.time.CompareTo(q.time));
-                c = ck[ck.Length - 1].color;
-                if (t <= ck[0].time) c = ck[0].color;
-                else
-                    for (int i = 0; i < ck.Length - 1; i++)
-                        if (t <= ck[i + 1].time)
-                        {
-                            c = Color.Lerp(ck[i].color, ck[i + 1].color, Mathf.InverseLerp(ck[i].time, ck[i + 1].time, t));
-                            break;
-                        }
-            }
-            float alpha = 1f;
-            if (alphas.Length > 0)
-            {
-                var ak = (GradientAlphaKey[])alphas.Clone();
-                Array.Sort(ak, (p, q) => p.time.CompareTo(q.time));
-                alpha = ak[ak.Length - 1].alpha;
-                if (t <= ak[0].time) alpha = ak[0].alpha;
-                else
-                    for (int i = 0; i < ak.Length - 1; i++)
-                        if (t <= ak[i + 1].time)
-                        {
-                            alpha = Mathf.Lerp(ak[i].alpha, ak[i + 1].alpha, Mathf.InverseLerp(ak[i].time, ak[i + 1].time, t));
-                            break;
-                        }
-            }
-            return new Color(c.r, c.g, c.b, alpha);
+            Color c = Sample(colors, k => k.time, k => k.color, Color.Lerp, Color.white, t);
+            return new Color(c.r, c.g, c.b, Sample(alphas, k => k.time, k => k.alpha, Mathf.Lerp, 1f, t));
+        }
+
+        private static V Sample<K, V>(K[] keys, Func<K, float> time, Func<K, V> value, Func<V, V, float, V> lerp, V none, float t)
+        {
+            if (keys.Length == 0) return none;
+            int i = 0;
+            while (i < keys.Length - 1 && t > time(keys[i + 1])) i++;
+            return i == keys.Length - 1 || t <= time(keys[i])
+                ? value(keys[i])
+                : lerp(value(keys[i]), value(keys[i + 1]), Mathf.InverseLerp(time(keys[i]), time(keys[i + 1]), t));
         }
     }
 

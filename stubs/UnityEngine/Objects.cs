@@ -194,8 +194,6 @@ namespace UnityEngine
             Call("Awake");
         }
 
-        internal bool Has(string method) => Find(method) != null;
-
         internal void Call(string method)
         {
             try { Find(method)?.Invoke(this, null); }
