@@ -67,12 +67,13 @@ public class OpenChatKaraoke : MonoBehaviour
         Image bgImage = uiPanel.AddComponent<Image>();
         bgImage.color = new Color(0.05f, 0.05f, 0.15f, 0.95f);
 
-        // A Canvas is added only when this object has none, so the generated UI reuses an existing
-        // canvas.
+        // A Canvas, with the GraphicRaycaster that gives its UI clicks, is added only when this
+        // object has none, so the generated UI reuses an existing canvas.
         if (GetComponent<Canvas>() == null)
         {
             Canvas canvas = gameObject.AddComponent<Canvas>();
             canvas.renderMode = RenderMode.ScreenSpaceOverlay;
+            gameObject.AddComponent<GraphicRaycaster>();
         }
 
         CreateText("🎤 AI KARAOKE - OpenChat 3.6 + Qwen3 TTS 🎵", new Vector2(0, 420), 28, FontStyle.Bold, new Color(1f, 0.8f, 0.2f));
@@ -281,8 +282,8 @@ public class OpenChatKaraoke : MonoBehaviour
     {
         if (singingCoroutine != null)
         {
-            // The coroutine is stopped and its handle cleared. isSinging is also reset so that
-            // nested waits see the stop.
+            // The coroutine, with the speech step it is waiting on, is stopped and its handle
+            // cleared. isSinging is also reset so that nested waits see the stop.
             StopCoroutine(singingCoroutine);
             singingCoroutine = null;
         }
@@ -323,7 +324,7 @@ public class OpenChatKaraoke : MonoBehaviour
             // The next line does not start until the speech request has finished and, on success,
             // its clip has played for its full length. A failed request skips straight to the
             // pause.
-            yield return StartCoroutine(SingLineToTTS(currentLyric));
+            yield return SingLineToTTS(currentLyric);
 
             float waitTime = actualDelay;
             float startWait = Time.time;
@@ -374,7 +375,7 @@ public class OpenChatKaraoke : MonoBehaviour
     {
         TTSRequestData requestData = new TTSRequestData
         {
-            data = new object[] { line, ttsSpeaker, ttsLanguage }
+            data = new string[] { line, ttsSpeaker, ttsLanguage }
         };
 
         string jsonBody = JsonUtility.ToJson(requestData);
@@ -433,6 +434,7 @@ public class OpenChatKaraoke : MonoBehaviour
                     if (audioRequest.result == UnityWebRequest.Result.Success)
                     {
                         AudioClip clip = DownloadHandlerAudioClip.GetContent(audioRequest);
+                        if (audioSource.clip != null) Destroy(audioSource.clip);
                         audioSource.clip = clip;
                         audioSource.Play();
 
@@ -626,12 +628,12 @@ public class OpenChatKaraoke : MonoBehaviour
     [Serializable]
     public class TTSRequestData
     {
-        public object[] data;
+        public string[] data;
     }
 
     [Serializable]
     public class TTSResponse
     {
-        public object[] data;
+        public string[] data;
     }
 }

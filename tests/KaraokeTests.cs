@@ -107,15 +107,15 @@ public class KaraokeTests
         scene.Command("click Start Karaoke");
         Assert.Contains("Text: 🎤 SINGING! Follow the highlighted lyrics! 🎤", Engine.Screen);
         AudioClip last = null;
-        float since = 0;
+        float since = 0, length = 0;
         foreach (string line in Lines)
         {
             RunUntil(scene, () => Lyrics == Marked(line) && source.isPlaying && source.clip != last, 300);
             Assert.Contains($"Text: 🎤 {line} 🎤", Engine.Screen);
             Assert.True(source.clip.length > 0.2f);
             // The previous line stayed up at least while its clip played (seen within 0.1 s of its start).
-            if (last) Assert.True(Time.time - since >= last.length, $"{Time.time - since} < {last.length}");
-            (last, since) = (source.clip, Time.time);
+            Assert.True(Time.time - since >= length, $"{Time.time - since} < {length}");
+            (last, since, length) = (source.clip, Time.time, source.clip.length);
         }
         RunUntil(scene, () => Engine.Screen.Contains("Text: 🎉 SONG FINISHED! Great job! 🎉"), 300);
     }

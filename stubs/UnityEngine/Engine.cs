@@ -55,7 +55,7 @@ namespace UnityEngine
         public static void Click(string text)
         {
             var button = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Button>())
-                .FirstOrDefault(b => b.interactable && b.transform.children.Any(c => c.GetComponent<Text>()?.text.Contains(text) == true));
+                .FirstOrDefault(b => b.interactable && Raycast(b.transform) && b.transform.children.Any(c => c.GetComponent<Text>()?.text.Contains(text) == true));
             if (button != null) button.onClick.Invoke();
             else GUI.click = text;
         }
@@ -64,12 +64,16 @@ namespace UnityEngine
         {
             GUI.focus = name;
             GUI.typed = text;
-            var target = objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+            var target = objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy && Raycast(o.transform));
             var input = target?.GetComponent<InputField>();
             var slider = target?.GetComponent<Slider>();
             if (input != null) input.text = text;
             if (slider != null) slider.value = float.Parse(text, CultureInfo.InvariantCulture);
         }
+
+        // The UI gets pointer input only under a Canvas that has a GraphicRaycaster.
+        static bool Raycast(Transform t) =>
+            t != null && (t.GetComponent<Canvas>() != null && t.GetComponent<GraphicRaycaster>() != null || Raycast(t.parent));
 
         public static void Press(KeyCode key) => Input.keys.Add(key);
 

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text.Json;
+using System.Text.Json.Serialization.Metadata;
 
 namespace UnityEngine
 {
@@ -46,7 +47,15 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+        // The engine's serializer skips fields of type object and object[].
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions
+        {
+            IncludeFields = true,
+            TypeInfoResolver = new DefaultJsonTypeInfoResolver
+            {
+                Modifiers = { info => { foreach (var p in info.Properties.Where(p => p.PropertyType == typeof(object) || p.PropertyType == typeof(object[])).ToList()) info.Properties.Remove(p); } }
+            }
+        };
         public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), options);
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
     }

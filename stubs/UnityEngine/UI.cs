@@ -31,6 +31,8 @@ namespace UnityEngine.UI
 
     public sealed class Image : Graphic { }
 
+    public sealed class GraphicRaycaster : Component { }
+
     public sealed class Text : Graphic
     {
         public string text { get; set; } = "";
