@@ -99,6 +99,7 @@ public class CosmicEventSkybox : MonoBehaviour
             active = true;
             age = 0f;
             expansionRadius = 0f;
+            brightness = 0.5f + (float)rng.NextDouble() * 1.5f;
         }
 
         public void Update(float time)
@@ -109,8 +110,7 @@ public class CosmicEventSkybox : MonoBehaviour
                 if (UnityEngine.Random.value < 0.001f)
                 {
                     // Once inactive, a supernova re-triggers with about a 0.1% chance per frame.
-                    // Re-triggering resets age and expansion but not brightness, so one that has
-                    // faded to 0 stays dark.
+                    // Re-triggering resets age and expansion and draws a fresh brightness.
                     Trigger(new System.Random());
                 }
                 return;
@@ -439,8 +439,9 @@ public class CosmicEventSkybox : MonoBehaviour
     void GenerateFrame()
     {
         float time = Time.time * eventSpeed;
-        int width = textureWidth;
-        int height = textureHeight;
+        // The size the texture and pixels were made with; a new size takes effect at Initialize.
+        int width = skyTexture.width;
+        int height = skyTexture.height;
 
         // Clear
         for (int i = 0; i < pixels.Length; i++)
@@ -484,7 +485,7 @@ public class CosmicEventSkybox : MonoBehaviour
 
                 // Apply nebula
                 float nebulaStrength = Mathf.Pow(nebulaNoise, 1.5f) * 0.8f;
-                float dustStrength = Mathf.SmoothStep(0.3f, 0.7f, dustNoise) * 0.5f;
+                float dustStrength = Mathf.SmoothStep(0f, 1f, Mathf.InverseLerp(0.3f, 0.7f, dustNoise)) * 0.5f;
 
                 pixelColor += nebulaBase * nebulaStrength;
                 pixelColor -= dustColor * dustStrength;
@@ -528,15 +529,15 @@ public class CosmicEventSkybox : MonoBehaviour
                     {
                         // Accretion disk
                         float disk = Mathf.Sin(Mathf.Atan2(py - bh.position.y, px - bh.position.x) * 5f + dist * 10f + time) * 0.5f + 0.5f;
-                        // SmoothStep with reversed edges rises from 0 at 3×radius to 1 at radius
-                        // and stays 1 inside it.
-                        float diskFactor = Mathf.SmoothStep(bh.radius * 3f, bh.radius, dist);
+                        // InverseLerp with reversed edges rises from 0 at 3×radius to 1 at radius
+                        // and stays 1 inside it; SmoothStep eases it.
+                        float diskFactor = Mathf.SmoothStep(0f, 1f, Mathf.InverseLerp(bh.radius * 3f, bh.radius, dist));
 
                         Color diskColor = Color.Lerp(new Color(0.3f, 0.1f, 0.5f), new Color(0.8f, 0.4f, 0.9f), disk);
                         pixelColor += diskColor * diskFactor * bh.intensity;
 
                         // Event horizon darkening
-                        float horizon = Mathf.SmoothStep(bh.radius * 0.5f, 0f, dist);
+                        float horizon = Mathf.SmoothStep(0f, 1f, Mathf.InverseLerp(bh.radius * 0.5f, 0f, dist));
                         pixelColor -= deepSpaceColor * horizon * 0.5f;
                     }
                 }
@@ -559,7 +560,7 @@ public class CosmicEventSkybox : MonoBehaviour
                     float dot = Vector3.Dot(new Vector3(px, py, pz), beam.direction);
                     if (dot > 0.8f)
                     {
-                        float angle = Mathf.SmoothStep(1f, 0.8f, dot) * beam.intensity;
+                        float angle = Mathf.SmoothStep(0f, 1f, Mathf.InverseLerp(0.8f, 1f, dot)) * beam.intensity;
                         // This term peaks at dot = 1, the beam centre. dot = 0.98 gives exp(−1) ≈
                         // 0.37.
                         float intensity = Mathf.Exp(-Mathf.Pow((dot - 1f) * 50f, 2f));
@@ -584,6 +585,8 @@ public class CosmicEventSkybox : MonoBehaviour
     {
         // The new seed falls in 1 to 999,999.
         seed = UnityEngine.Random.Range(1, 1000000);
+        // Frees the old texture and material before Initialize makes new ones.
+        OnDestroy();
         Initialize();
     }
 

@@ -58,10 +58,12 @@ public class SkyboxTests
     {
         var sky = Sky(s => { s.maxSupernovae = 2; s.maxBlackHoles = 1; s.maxGammaBursts = 3; s.maxEnergyBeams = 2; });
         var (material, pixels) = (RenderSettings.skybox, Pixels());
+        var texture = material.GetTexture("_MainTex");
         Random.InitState(9);
         sky.Regenerate();
         Assert.NotEqual(847291, sky.seed);
         Assert.NotSame(material, RenderSettings.skybox);
+        Assert.True(material == null && texture == null); // the old ones are freed
         Assert.NotEqual(pixels, Pixels());
         Assert.Equal(new[] { 2, 1, 3, 2 }, new[] { "supernovae", "blackHoles", "gammaBursts", "beams" }.Select(n => Events(sky, n).Count));
     }
@@ -97,6 +99,51 @@ public class SkyboxTests
         var lit = Enumerable.Range(0, 32).Where(y => p.Skip(y * 64).Take(64).Any(c => Math.Min(c.r, Math.Min(c.g, c.b)) > 250));
         // Only latitudes above ~73° lie within the radius: rows 29–31 of 32, counted from the bottom.
         Assert.Equal(new[] { 29, 30, 31 }, lit);
+    }
+
+    [Fact]
+    public void CosmicEventSkyboxBlackHoleDiskFadesOutAtThreeRadii()
+    {
+        var sky = Sky(s =>
+        {
+            s.maxBlackHoles = 1;
+            s.maxSupernovae = s.maxGammaBursts = s.maxEnergyBeams = 0;
+            s.eventSpeed = 0;
+        });
+        var hole = (CosmicEventSkybox.BlackHoleEvent)Events(sky, "blackHoles")[0];
+        hole.position = Vector3.up;
+        hole.radius = 0.1f;
+        hole.intensity = 0;
+        Frames(1);
+        var without = Pixels();
+        hole.intensity = 1000;
+        Frames(1);
+        var p = Pixels();
+        Color32[] Row(Color32[] pixels, int y) => pixels.Skip(y * 64).Take(64).ToArray();
+        // Row 31 lies 0.098 from the pole, inside the radius: full disk. Row 28 lies 0.39 away, past 3 radii: untouched.
+        Assert.All(Row(p, 31), c => Assert.True(Math.Min(c.r, Math.Min(c.g, c.b)) > 250));
+        Assert.Equal(Row(without, 28), Row(p, 28));
+    }
+
+    [Fact]
+    public void CosmicEventSkyboxSupernovaRetriggersBright()
+    {
+        var nova = new CosmicEventSkybox.SupernovaEvent(new System.Random(1));
+        nova.Update(100);
+        Assert.Equal((false, 0f), (nova.active, nova.brightness));
+        nova.Trigger(new System.Random(2));
+        Assert.InRange(nova.brightness, 0.5f, 2f);
+    }
+
+    [Fact]
+    public void CosmicEventSkyboxKeepsDrawingAtItsSizeWhenTheSizeFieldsChange()
+    {
+        var sky = Sky(s => s.eventSpeed = 0.2f);
+        var before = Pixels();
+        sky.textureWidth = 128;
+        Assert.DoesNotContain("Error", Log(() => Frames(1)));
+        Assert.Equal(64 * 32, Pixels().Length);
+        Assert.NotEqual(before, Pixels());
     }
 
     [Fact]

@@ -255,10 +255,11 @@ namespace UnityEngine
             return length - MathF.Abs(t - length);
         }
 
-        public static float SmoothStep(float a, float b, float x)
+        public static float SmoothStep(float from, float to, float t)
         {
-            float t = Clamp01((x - a) / (b - a));
-            return t * t * (3f - 2f * t);
+            t = Clamp01(t);
+            t = t * t * (3f - 2f * t);
+            return to * t + from * (1f - t);
         }
 
         private static readonly int[] perm = BuildPermutation();
