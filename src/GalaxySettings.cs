@@ -21,4 +21,5 @@ public struct GalaxySettings
     public Gradient colorGradient;
     public AnimationCurve sizeCurve;
     public float noiseStrength;
+    public float armCurvature;
 }

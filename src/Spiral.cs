@@ -46,7 +46,7 @@ public class Spiral : MonoBehaviour
     public bool autoSpawn = true;
 
     /// <summary>
-    /// Starting at -1000 makes the first time check in Update pass at once.
+    /// Starting at -1000 makes the first time check in Update pass at once when Start spawned nothing.
     /// </summary>
     private float _lastSpawnTime = -1000f;
     private int _spawnCount = 0;
@@ -73,7 +73,7 @@ public class Spiral : MonoBehaviour
     void Start()
     {
         _defaultSettings = GetSettings();
-        if (autoSpawn) SpawnGalaxy();
+        if (autoSpawn) { SpawnGalaxy(); _lastSpawnTime = Time.time; }
     }
 
     void Update()
@@ -228,7 +228,7 @@ public class Spiral : MonoBehaviour
             numArms = numberOfArms, numParticlesPerArm = particlesPerArm, particleSeparation = particleSeparation,
             turnDistance = turnDistance, verticalTurnDistance = verticalTurnDistance, originOffset = originOffset,
             turnSpeed = rotationSpeed, orbitalSpeed = orbitalSpeedMultiplier, colorGradient = armColorGradient,
-            sizeCurve = sizeFalloff, noiseStrength = noiseStrength
+            sizeCurve = sizeFalloff, noiseStrength = noiseStrength, armCurvature = armCurvature
         };
     }
 
@@ -239,6 +239,7 @@ public class Spiral : MonoBehaviour
         verticalTurnDistance = settings.verticalTurnDistance; originOffset = settings.originOffset;
         rotationSpeed = settings.turnSpeed; orbitalSpeedMultiplier = settings.orbitalSpeed;
         armColorGradient = settings.colorGradient; sizeFalloff = settings.sizeCurve; noiseStrength = settings.noiseStrength;
+        armCurvature = settings.armCurvature;
         if (respawn) { ClearAll(); SpawnGalaxy(); _lastSpawnTime = Time.time; }
     }
 

@@ -82,9 +82,9 @@ public class SystemProfilerUI : MonoBehaviour
                 {
                     string total = FormatTB(d.TotalSize);
                     string free = FormatTB(d.TotalFreeSpace);
-                    // The colon is trimmed from the drive name, then total and free sizes follow
-                    // with no labels.
-                    sb.AppendLine($"{(d.Name.TrimEnd(':'))}: {total} {free}");
+                    // The separator and colon are trimmed from the drive name ("C:\" gives "C"),
+                    // then total and free sizes follow with no labels.
+                    sb.AppendLine($"{(d.Name.TrimEnd('\\', ':'))}: {total} {free}");
                 }
             }
             catch { }

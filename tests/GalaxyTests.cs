@@ -71,7 +71,7 @@ public class GalaxyTests
     {
         var spiral = SmallSpiral(out var s);
         Frames(60);
-        Assert.Equal(new[] { 30, 30 }, Stars(spiral)); // Start's galaxy and the first auto-spawn
+        Assert.Equal(new[] { 30 }, Stars(spiral)); // Start's galaxy; the first auto-spawn waits spawnRate
         Assert.Equal(5, spiral.transform.rotation.eulerAngles.y, 1e-3);
         s.Command("call Spiral.LoadPreset Whirlpool");
         Assert.Equal(new[] { 2 * 400 }, Stars(spiral));
@@ -111,7 +111,7 @@ public class GalaxyTests
         settings.numParticlesPerArm = 5;
         spiral.ApplySettings(settings, false);
         Assert.Equal((2, 5), (spiral.numberOfArms, spiral.particlesPerArm));
-        Assert.Equal(new[] { 30, 30 }, Stars(spiral));
+        Assert.Equal(new[] { 30 }, Stars(spiral));
         spiral.ApplySettings(settings);
         Assert.Equal(new[] { 10 }, Stars(spiral));
     }
