@@ -21,6 +21,10 @@ public class SkyboxTests
 
     static Color32[] Pixels() => ((Texture2D)RenderSettings.skybox.GetTexture("_MainTex")).GetPixels32();
 
+    static Color32[] Row(Color32[] pixels, int y) => pixels.Skip(y * 64).Take(64).ToArray();
+
+    static bool White(Color32 c) => Math.Min(c.r, Math.Min(c.g, c.b)) > 250;
+
     // The events are private lists; reflection is the only way to see them.
     static IList Events(CosmicEventSkybox sky, string list) =>
         (IList)typeof(CosmicEventSkybox).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sky);
@@ -96,7 +100,7 @@ public class SkyboxTests
         nova.brightness = 100;
         Frames(1);
         var p = Pixels();
-        var lit = Enumerable.Range(0, 32).Where(y => p.Skip(y * 64).Take(64).Any(c => Math.Min(c.r, Math.Min(c.g, c.b)) > 250));
+        var lit = Enumerable.Range(0, 32).Where(y => Row(p, y).Any(White));
         // Only latitudes above ~73° lie within the radius: rows 29–31 of 32, counted from the bottom.
         Assert.Equal(new[] { 29, 30, 31 }, lit);
     }
@@ -119,9 +123,8 @@ public class SkyboxTests
         hole.intensity = 1000;
         Frames(1);
         var p = Pixels();
-        Color32[] Row(Color32[] pixels, int y) => pixels.Skip(y * 64).Take(64).ToArray();
         // Row 31 lies 0.098 from the pole, inside the radius: full disk. Row 28 lies 0.39 away, past 3 radii: untouched.
-        Assert.All(Row(p, 31), c => Assert.True(Math.Min(c.r, Math.Min(c.g, c.b)) > 250));
+        Assert.All(Row(p, 31), c => Assert.True(White(c)));
         Assert.Equal(Row(without, 28), Row(p, 28));
     }
 
