@@ -8,18 +8,18 @@ using UnityEngine;
 public class BlackHoleSphere : MonoBehaviour
 {
     private Material mat;
-    private Transform m_tansform;
+    private Transform m_transform;
     // Start is called before the first frame update
     void Start()
     {
         mat = GetComponent<MeshRenderer>().sharedMaterial;
-        m_tansform = transform;
+        m_transform = transform;
     }
 
     // Update is called once per frame
     void Update()
     {
         mat.SetVector("_Center", 
-            new Vector4(m_tansform.position.x, m_tansform.position.y, m_tansform.position.z, 1));
+            new Vector4(m_transform.position.x, m_transform.position.y, m_transform.position.z, 1));
     }
 }
