@@ -326,11 +326,10 @@ public class OpenChatKaraoke : MonoBehaviour
             // pause.
             yield return SingLineToTTS(currentLyric);
 
-            float waitTime = actualDelay;
             float startWait = Time.time;
             // The pause is polled frame by frame instead of one WaitForSeconds so that a stop
             // request ends the song within one frame.
-            while (Time.time - startWait < waitTime)
+            while (Time.time - startWait < actualDelay)
             {
                 if (!isSinging) yield break;
                 yield return null;
@@ -407,7 +406,7 @@ public class OpenChatKaraoke : MonoBehaviour
 
         if (response != null && response.data != null && response.data.Length > 0)
         {
-            string audioData = response.data[0]?.ToString();
+            string audioData = response.data[0];
 
             if (!string.IsNullOrEmpty(audioData))
             {
