@@ -88,7 +88,7 @@ public class ProceduralCosmicVFXGenerator : MonoBehaviour
         {
             s.Add(Vector4.zero); 
             e.Add(Vector4.zero); 
-            d.Add(new Vector4(0, 0, 0, 0));
+            d.Add(Vector4.zero);
         }
 
         // Upload parameters to Skybox Shader

@@ -48,7 +48,7 @@ public class ProceduralLightningGenerator : MonoBehaviour
         // Pad to 256 for stable shader array
         while (starts.Count < 256) {
             // An all-zero entry has zero width in w, which the shader presumably ignores.
-            starts.Add(Vector4.zero); ends.Add(Vector4.zero); props.Add(new Vector4(0,0,0,0));
+            starts.Add(Vector4.zero); ends.Add(Vector4.zero); props.Add(Vector4.zero);
         }
 
         // Safety check before assigning

@@ -74,7 +74,7 @@ public class RealPhysicsSkyboxGenerator : MonoBehaviour
         while (listStart.Count < 256)
         {
             listStart.Add(Vector4.zero); listEnd.Add(Vector4.zero);
-            listCol.Add(new Vector4(0,0,0,0)); listData.Add(Vector4.zero);
+            listCol.Add(Vector4.zero); listData.Add(Vector4.zero);
         }
 
         skyboxMaterial.SetVectorArray("_A", listStart.ToArray());
