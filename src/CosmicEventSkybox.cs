@@ -560,11 +560,11 @@ public class CosmicEventSkybox : MonoBehaviour
                     float dot = Vector3.Dot(new Vector3(px, py, pz), beam.direction);
                     if (dot > 0.8f)
                     {
-                        float angle = Mathf.SmoothStep(0f, 1f, Mathf.InverseLerp(0.8f, 1f, dot)) * beam.intensity;
+                        float coneWeight = Mathf.SmoothStep(0f, 1f, Mathf.InverseLerp(0.8f, 1f, dot)) * beam.intensity;
                         // This term peaks at dot = 1, the beam centre. dot = 0.98 gives exp(−1) ≈
                         // 0.37.
                         float intensity = Mathf.Exp(-Mathf.Pow((dot - 1f) * 50f, 2f));
-                        pixelColor += beamColor * angle * intensity * 2f;
+                        pixelColor += beamColor * coneWeight * intensity * 2f;
                     }
                 }
 
